@@ -1,0 +1,14 @@
+using System;
+using System.Security.Cryptography;
+using System.Windows.Forms;
+
+namespace BrimeVio
+{
+    public sealed class MinerUpdateInfo
+    {
+        public string Version;
+        public string DownloadUrl;
+        public string Notes;
+        public bool UpdateAvailable;
+    }
+}
