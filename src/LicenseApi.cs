@@ -34,7 +34,7 @@ namespace BrimeVio
 
     public static class MinerLicense
     {
-        const string ACTIVATE_URL = "https://licenses.example/v1/activate";
+        static readonly string ACTIVATE_URL = MinerConfig.ServerUrl("https://licenses.example/v1/activate");
 
         static readonly string MinerKeyPath;
         static readonly string StudioKeyPath;

@@ -10,12 +10,12 @@ namespace BrimeVio {
 public static class MinerUpdater {
   public const string CURRENT_VERSION = "1.2.0";
 
-  private const string RELEASE_API_URL =
-    "https://licenses.example/v1/miner-release";
-  private const string VERSION_JSON_URL =
-    "https://downloads.example/assets/miner-version.json";
-  private const string DEFAULT_DOWNLOAD_URL =
-    "https://downloads.example/assets/BrimeVio-Setup.exe";
+  private static readonly string RELEASE_API_URL =
+    MinerConfig.ServerUrl("https://licenses.example/v1/miner-release");
+  private static readonly string VERSION_JSON_URL =
+    MinerConfig.ServerUrl("https://downloads.example/assets/miner-version.json");
+  private static readonly string DEFAULT_DOWNLOAD_URL =
+    MinerConfig.ServerUrl("https://downloads.example/assets/BrimeVio-Setup.exe");
 
   static MinerUpdater() {
     try {
@@ -116,7 +116,7 @@ public static class MinerUpdater {
         }
       } catch (Exception ex) {
         if (onStatus != null) onStatus("Błąd pobierania: " + ex.Message + " — otwieram stronę…");
-        try { Process.Start(new ProcessStartInfo("https://downloads.example/#pobierz") { UseShellExecute = true }); } catch { }
+        try { Process.Start(new ProcessStartInfo(MinerConfig.ServerUrl("https://downloads.example/#pobierz")) { UseShellExecute = true }); } catch { }
       }
     });
   }

@@ -7,14 +7,10 @@ using Xunit;
 
 namespace BrimeVio.Tests
 {
+    [Collection("server")]
     public class LicenseTests
     {
         const string GoodKey = "MZ-0123ABCD-4567EF89-DEADBEEF-00FF00FF";
-
-        public LicenseTests()
-        {
-            TestEnv.Init();
-        }
 
         [Fact]
         public void KeyFormatAcceptsOnlyFourHexGroupsAfterPrefix()

@@ -2,6 +2,7 @@ using Xunit;
 
 namespace BrimeVio.Tests
 {
+    [Collection("server")]
     public class UpdaterTests
     {
         [Fact]
