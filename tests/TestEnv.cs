@@ -16,7 +16,7 @@ namespace BrimeVio.Tests
     [CollectionDefinition("server")]
     public sealed class ServerCollection : ICollectionFixture<ServerCollection>, IDisposable
     {
-        public ServerCollection() { TestEnv.StopServer(); TestEnv.StartServer(); }
+        public ServerCollection() { TestEnv.StartServer(); }
         public void Dispose() { TestEnv.StopServer(); }
     }
 
@@ -39,7 +39,6 @@ namespace BrimeVio.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Home);
             Environment.SetEnvironmentVariable("APPDATA", Home);
             Environment.SetEnvironmentVariable("BRIMEVIO_SERVER", "http://127.0.0.1:" + Port);
-            StartServer();
         }
 
         static int FreePort()
@@ -90,7 +89,6 @@ namespace BrimeVio.Tests
             }
             return done();
         }
-
 
         public static void Fire(Control c, string handler, EventArgs e)
         {
