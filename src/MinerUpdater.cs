@@ -86,7 +86,9 @@ public static class MinerUpdater {
   }
 
   public static void DownloadAndRun(Form owner, string url, Action<string> onStatus) {
-    var target = !string.IsNullOrWhiteSpace(url) && url.StartsWith("https://", StringComparison.OrdinalIgnoreCase)
+    Uri uri;
+    var target = Uri.TryCreate(url, UriKind.Absolute, out uri)
+      && uri.GetLeftPart(UriPartial.Authority) == new Uri(DEFAULT_DOWNLOAD_URL).GetLeftPart(UriPartial.Authority)
       ? url : DEFAULT_DOWNLOAD_URL;
     ThreadPool.QueueUserWorkItem(_ => {
       try {

@@ -97,7 +97,7 @@ namespace BrimeVio.Tests
             using (var owner = new Form())
             {
                 owner.Show();
-                MinerUpdater.DownloadAndRun(owner, "http://127.0.0.1:1/elsewhere.exe", m => { lock (messages) messages.Add(m); });
+                MinerUpdater.DownloadAndRun(owner, "https://127.0.0.1:1/elsewhere.exe", m => { lock (messages) messages.Add(m); });
                 Assert.True(TestEnv.PumpUntil(() => owner.IsDisposed || !owner.Visible));
             }
             Assert.True(TestEnv.PumpUntil(() => File.Exists(TestEnv.InstallerRecord)));
