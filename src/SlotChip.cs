@@ -76,6 +76,7 @@ namespace BrimeVio
             using (var f = new Font("Segoe UI", 6.8f, FontStyle.Bold))
             using (var b = new SolidBrush(active ? tone : MinerTheme.TextMuted))
                 g.DrawString(mode, f, b, new RectangleF(0, 27, Width, 14), sf);
+            sf.Dispose();
         }
     }
 }

@@ -85,6 +85,7 @@ namespace BrimeVio
             { g.DrawString("−", f, b2, r1, sf); g.DrawString("+", f, b2, r2, sf); }
             using (var b = new SolidBrush(MinerTheme.TextMain))
                 g.DrawString(_val + _suffix, Font, b, new Rectangle(26, 0, Width - 52, Height), sf);
+            sf.Dispose();
         }
     }
 }
