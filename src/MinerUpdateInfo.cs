@@ -1,7 +1,3 @@
-using System;
-using System.Security.Cryptography;
-using System.Windows.Forms;
-
 namespace BrimeVio
 {
     public sealed class MinerUpdateInfo
