@@ -63,7 +63,7 @@ namespace BrimeVio
             bool active = IsPickaxe || IsFood || Mode != 0;
             using (var path = MinerTheme.RoundedRect(rect, 10))
             using (var fill = new SolidBrush(active ? MinerTheme.Alpha(tone, _hover ? 58 : 42) : (_hover ? Color.FromArgb(220,26,22,48) : Color.FromArgb(195,14,12,28))))
-            using (var pen = new Pen(active ? MinerTheme.Alpha(tone,190) : Color.FromArgb(_hover ? 90 : 38,255,255,255), active ? 1.5f : 1f))
+            using (var pen = new Pen(active ? MinerTheme.Alpha(tone,190) : MinerTheme.Alpha(Color.White,_hover ? 90 : 38), active ? 1.5f : 1f))
             {
                 g.FillPath(fill, path);
                 g.DrawPath(pen, path);

@@ -70,7 +70,7 @@ namespace BrimeVio
             var rect = new Rectangle(1, 1, Width - 3, Height - 3);
             using (var path = MinerTheme.RoundedRect(rect, 9))
             using (var fill = new SolidBrush(Color.FromArgb(232, 13, 11, 26)))
-            using (var pen = new Pen(Color.FromArgb(_hoverPart != 0 ? 130 : 48, 167, 139, 250), 1f))
+            using (var pen = new Pen(MinerTheme.Alpha(MinerTheme.Accent, _hoverPart != 0 ? 130 : 48), 1f))
             { g.FillPath(fill, path); g.DrawPath(pen, path); }
 
             var r1 = new Rectangle(3, 3, 24, Height - 6);
