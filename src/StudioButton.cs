@@ -50,6 +50,7 @@ namespace BrimeVio
             var sf = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
             using (var b = new SolidBrush(text))
                 g.DrawString(Text, Font, b, new RectangleF(0, 0, Width, Height), sf);
+            sf.Dispose();
         }
     }
 }
